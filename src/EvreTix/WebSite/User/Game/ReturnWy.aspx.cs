@@ -218,7 +218,7 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
                 }
 
                 int Timevalue = int.Parse(ruleDoff);
-                int currValue = 0;//时间
+                long currValue = 0;//时间
                 double opoor = 0 - Timevalue;
                 DateTime dtofftime = DateTime.MinValue;
                 if (unit != "")
@@ -231,16 +231,16 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
                             break;
                         case "hour":
                             dtofftime = System.DateTime.Now.AddHours(opoor);
-                            currValue = (System.DateTime.Now.Subtract(mintime)).Hours;
+                            currValue = (long)(System.DateTime.Now.Subtract(mintime)).TotalHours;
                          
                             break;
                         case "minute":
                             dtofftime = System.DateTime.Now.AddMinutes(opoor);
-                            currValue = (System.DateTime.Now.Subtract(mintime)).Minutes;
+                            currValue = (long)(System.DateTime.Now.Subtract(mintime)).TotalMinutes;
                             break;
                         case "sec":
                             dtofftime = System.DateTime.Now.AddSeconds(opoor);
-                            currValue = (System.DateTime.Now.Subtract(mintime)).Seconds;
+                            currValue = (long)(System.DateTime.Now.Subtract(mintime)).TotalSeconds;
                             break;
                         default:
                             break;

@@ -187,7 +187,7 @@ public partial class User_Game_ReturnYeePayCard : System.Web.UI.Page
                         }
                     }
                     int intdoff = int.Parse(doff);
-                    int DiffValue = 0;
+                    long DiffValue = 0;
                     int ToDoff = -intdoff;
                     DateTime BacktrackTime = System.DateTime.MinValue;
                     if (unit != "")
@@ -200,15 +200,15 @@ public partial class User_Game_ReturnYeePayCard : System.Web.UI.Page
                                 break;
                             case "hour":
                                 BacktrackTime = System.DateTime.Now.AddHours(ToDoff);
-                                DiffValue = System.DateTime.Now.Subtract(paytime).Hours;
+                                DiffValue = (long)System.DateTime.Now.Subtract(paytime).TotalHours;
                                 break;
                             case "minute":
                                 BacktrackTime = System.DateTime.Now.AddMinutes(ToDoff);
-                                DiffValue = System.DateTime.Now.Subtract(paytime).Minutes;
+                                DiffValue = (long)System.DateTime.Now.Subtract(paytime).TotalMinutes;
                                 break;
                             case "sec":
                                 BacktrackTime = System.DateTime.Now.AddSeconds(ToDoff);
-                                DiffValue = System.DateTime.Now.Subtract(paytime).Seconds;
+                                DiffValue = (long)System.DateTime.Now.Subtract(paytime).TotalSeconds;
                                 break;
                         }
                     }

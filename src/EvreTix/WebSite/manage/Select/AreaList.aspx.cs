@@ -117,6 +117,6 @@ public partial class manage_Select_AreaList : System.Web.UI.Page
 
     protected void DropDownList1_SelectedIndexChanged(object sender, EventArgs e)
     {
-        Response.Redirect("SelectAreaList.aspx?Currentpage=" + DropDownList1.SelectedValue.ToString() + "&gID=" + gID);
+        Response.Redirect("AreaList.aspx?Currentpage=" + DropDownList1.SelectedValue.ToString() + "&gID=" + gID);
     }
 }

@@ -1,0 +1,8 @@
+namespace EvreTix.Model
+{
+    public class M_UserInfo
+    {
+        public int UserID { get; set; }
+        public int GroupID { get; set; }
+    }
+}
