@@ -48,10 +48,10 @@ namespace EvreTix.Tests
             Assert.Equal(1L, Site.Value("SELECT COUNT(*) FROM GmSql WHERE ExecuteGid=@p0 AND ExecuteSql=(SELECT Sqlstr FROM Game_Area WHERE AreaID=@p0) AND IsExecute=0", area));
         }
 
-        private static void AssertDeleted(string order)
+        private static void AssertCount(long count, string order)
         {
-            Assert.Equal(0L, Site.Value("SELECT COUNT(*) FROM Payment WHERE PaymentNum=@p0", order));
-            Assert.Equal(0L, Site.Value("SELECT COUNT(*) FROM GM_Pay WHERE PayNum=@p0", order));
+            Assert.Equal(count, Site.Value("SELECT COUNT(*) FROM Payment WHERE PaymentNum=@p0", order));
+            Assert.Equal(count, Site.Value("SELECT COUNT(*) FROM GM_Pay WHERE PayNum=@p0", order));
         }
 
         [Fact]
@@ -60,34 +60,44 @@ namespace EvreTix.Tests
             int gm = Site.User(), area = Site.Area(Site.Game(0), gm, condition: 0, pointMax: 100), plat = Site.Plat(Key);
             string order = Site.Pay(gm, area, plat, 100);
 
-            string page = Wy(plat, gm, area, order, 100);
+            Wy(plat, gm, area, order, 100);
+            string page = Wy(plat, gm, area, order, 100); // the gateway's resent notice queues nothing more
             Assert.Contains("支付成功", page);
             Assert.Contains(order, page);
             AssertPaid(order, area);
         }
 
         [Fact]
-        public void Wy_WrongSign_DeletesTheOrder()
+        public void Wy_WrongSignKeepsTheOrder_ASignedFailureDeletesIt()
         {
             int gm = Site.User(), area = Site.Area(Site.Game(0), gm), plat = Site.Plat(Key);
             string order = Site.Pay(gm, area, plat, 100);
 
             Assert.Contains("支付失败", Wy(plat, gm, area, order, 100, key: "forged"));
-            AssertDeleted(order);
+            AssertCount(1, order);
+            Assert.Contains("支付失败", Wy(plat, gm, area, order, 100, state: "0"));
+            AssertCount(0, order);
         }
 
         [Fact]
-        public void Wy_HidingRules_TheAreasOwnElseTheConfigFile()
+        public void HidingRules_TheAreasOwnElseTheConfigFile()
         {
             int gm = Site.User(), game = Site.Game(1), plat = Site.Plat(Key);
             // open: last hidden payment over 2 hours ago, at least 50 paid in those hours, under 60% hidden so far
-            int ruled = Site.Area(game, gm, rules: "<GameConfig><isopen>open</isopen><ratio>60</ratio><doff>2</doff><unit>hour</unit><distance>1</distance>"
-                + "<type>time</type><degree>1</degree><money>50</money></GameConfig>");
-            Site.Pay(gm, ruled, plat, 10, status: 1, hidden: 1, hoursAgo: 25);
-            Site.Pay(gm, ruled, plat, 60, status: 1, hoursAgo: 1);
+            const string rules = "<GameConfig><isopen>open</isopen><ratio>60</ratio><doff>2</doff><unit>hour</unit><distance>1</distance>"
+                + "<type>time</type><degree>1</degree><money>50</money></GameConfig>";
+            int ruled = Site.Area(game, gm, rules: rules), yee = Site.Area(game, gm, rules: rules);
+            foreach (int area in new[] { ruled, yee })
+            {
+                Site.Pay(gm, area, plat, 10, status: 1, hidden: 1, hoursAgo: 25);
+                Site.Pay(gm, area, plat, 60, status: 1, hoursAgo: 1);
+            }
             string order = Site.Pay(gm, ruled, plat, 100);
             Wy(plat, gm, ruled, order, 100);
             AssertPaid(order, ruled, hidden: 1);
+            order = Site.Pay(gm, yee, plat, 100);
+            YeePay(plat, game, yee, gm, order, "100.0");
+            AssertPaid(order, yee, hidden: 1);
 
             // config/GameConfig.config: open, at least 100 paid in the last day
             int plain = Site.Area(game, gm, rules: "");
@@ -103,20 +113,21 @@ namespace EvreTix.Tests
             int gm = Site.User(), game = Site.Game(0), area = Site.Area(game, gm, condition: 1, pointMax: 100), plat = Site.Plat(Key);
             string order = Site.Pay(gm, area, plat, 50);
 
-            string page = YeePay(plat, game, area, gm, order, "50.0");
+            YeePay(plat, game, area, gm, order, "50.0");
+            string page = YeePay(plat, game, area, gm, order, "50.0"); // resent: queues nothing more
             Assert.Contains("非银行卡支付成功", page);
             Assert.Contains(order, page);
             AssertPaid(order, area);
         }
 
         [Fact]
-        public void YeePay_TamperedHmac_DeletesTheOrder()
+        public void YeePay_TamperedHmac_KeepsTheOrder()
         {
             int gm = Site.User(), game = Site.Game(0), area = Site.Area(game, gm), plat = Site.Plat(Key);
             string order = Site.Pay(gm, area, plat, 50);
 
             Assert.Contains("非银行卡支付不成功", YeePay(plat, game, area, gm, order, "50.0", hmacKey: "forged"));
-            AssertDeleted(order);
+            AssertCount(1, order);
         }
     }
 }

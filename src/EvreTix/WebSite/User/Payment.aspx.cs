@@ -78,7 +78,12 @@ namespace EvreTix.WebSite.User
                 strWhere += " and PayPlatID=" + payPlatID;
             }
 
-            if (startDate.Text.Trim() != "" && endDate.Text.Trim() != "")//判断开始时间和结束时间的大小
+            DateTime date;
+            if ((startDate.Text.Trim() != "" && !DateTime.TryParse(startDate.Text, out date)) || (endDate.Text.Trim() != "" && !DateTime.TryParse(endDate.Text, out date)))
+            {
+                Response.Write("<script>alert('时间格式不正确,请重新输入时间！');</script>");
+            }
+            else if (startDate.Text.Trim() != "" && endDate.Text.Trim() != "")//判断开始时间和结束时间的大小
             {
                 if (Convert.ToDateTime(startDate.Text) <= Convert.ToDateTime(endDate.Text))
                 {
@@ -178,13 +183,13 @@ namespace EvreTix.WebSite.User
             Nowpage.Text = cur.ToString();
             PageSize.Text = Total.ToString();
             pagess.Text = objPage.PageSize.ToString();
-            //绑定页码
-            if (!IsPostBack)
+            //绑定页码，搜索后按结果重建
+            DropDownList1.Items.Clear();
+            for (int a = 1; a <= Total; a++)
             {
-                for (int a = 1; a <= Total; a++)
-                {
-                    DropDownList1.Items.Add(a.ToString());
-                }
+                ListItem item = new ListItem(a.ToString());
+                item.Selected = a == cur;
+                DropDownList1.Items.Add(item);
             }
         }
         #endregion

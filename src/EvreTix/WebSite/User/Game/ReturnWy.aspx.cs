@@ -70,7 +70,13 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
         mp = pay.GetPaymentByName(sdcustomno);
         if (signMsg.Equals(mdsign))
         {
-            if (state.Equals("1"))
+            if (mp.Status == 1)
+            {
+                //已支付的订单，重发的通知不再处理
+                message = "支付成功";
+                RealMoney = ordermoney;
+            }
+            else if (state.Equals("1"))
             {
                 message = "支付成功";
                 RealMoney = ordermoney;
@@ -96,8 +102,6 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
         {
             message = "支付失败";
             RealMoney = ordermoney;
-            pay.Del(mp.PaymentID);
-            b_GM_Pay.GetDelete(m_GM_Pay.PayID);
         }
 
         if (m_GM_Pay.Status == 1)
@@ -138,8 +142,8 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
             }
         }
         LblPlat.Text = plat.PayPlatName;
-        LblPayNum.Text = sdcustomno;
-        LblMoney.Text = RealMoney + "元";
+        LblPayNum.Text = Server.HtmlEncode(sdcustomno);
+        LblMoney.Text = Server.HtmlEncode(RealMoney) + "元";
         LblStatus.Text = message;
     }
 
@@ -395,6 +399,8 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
             }
 
             strResult = strBuilder.ToString();
+            sr.Close();
+            HttpWResp.Close();
         }
         catch (Exception exp)
         {

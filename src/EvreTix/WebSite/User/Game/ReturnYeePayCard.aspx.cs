@@ -57,7 +57,13 @@ public partial class User_Game_ReturnYeePayCard : System.Web.UI.Page
         string message = "非银行卡支付不成功！";
         if (string.IsNullOrEmpty(resultCallback.ErrMsg))
         {
-            if (resultCallback.R1_Code == "1")
+            if (m_pay.Status == 1)
+            {
+                //已支付的订单，重发的通知不再处理
+                message = "非银行卡支付成功";
+                m_GM_Pay.Status = 0;
+            }
+            else if (resultCallback.R1_Code == "1")
             {
                 message = "非银行卡支付成功";
                 m_pay.Status = 1;
@@ -79,8 +85,6 @@ public partial class User_Game_ReturnYeePayCard : System.Web.UI.Page
         else
         {
             m_GM_Pay.Status = 0;
-            pay.Del(m_pay.PaymentID);
-            b_GM_Pay.GetDelete(m_GM_Pay.PayID);
         }
         if (m_GM_Pay.Status == 1)
         {
@@ -120,8 +124,8 @@ public partial class User_Game_ReturnYeePayCard : System.Web.UI.Page
 
         }
         LblPlat.Text = plat.PayPlatName;
-        LblPayNum.Text = order;
-        LblMoney.Text = Amt + "元";
+        LblPayNum.Text = Server.HtmlEncode(order);
+        LblMoney.Text = Server.HtmlEncode(Amt) + "元";
         LblStatus.Text = message;
     }
 
