@@ -28,17 +28,14 @@ namespace EvreTix.WebSite.User
             if (!this.IsPostBack)
             {
                 EvreTix.BLL.B_Game_Area b_gArea = new EvreTix.BLL.B_Game_Area();
-                EvreTix.Model.M_Game_Area model_gArea = new EvreTix.Model.M_Game_Area();
-                System.Data.DataTable dt =new System.Data.DataTable () ;
-                dt = bll.SelectOrder(" where GMID=" + mu.UserID + " and Status=1 and IsHidden=0");
+                System.Data.DataTable dt = bll.SelectOrder(" where GMID=" + mu.UserID + " and Status=1 and IsHidden=0");
                 int groupID = buser.GetUserByUserID(mu.UserID).GroupID;
                 EvreTix.BLL.B_PayPlat b_plat = new EvreTix.BLL.B_PayPlat();
                 payPlat.DataSource = b_plat.GetPayPlatByGroup(groupID);
                 payPlat.DataBind();
                 payPlat.Items.Add(new ListItem("所有支付方式", "0", true));
                 payPlat.SelectedValue = "0";
-                System.Data.DataTable ds = new System.Data.DataTable();
-                ds = b_gArea.searchAreaByGMID(mu.UserID);
+                System.Data.DataTable ds = b_gArea.searchAreaByGMID(mu.UserID);
                 if (ds != null && ds.Rows.Count > 0)
                 {
                     Area.DataSource = ds;
@@ -52,8 +49,7 @@ namespace EvreTix.WebSite.User
                 }
                 if (Request.QueryString["Currentpage"] != null)
                 {
-                    string _c = Request.QueryString["Currentpage"];
-                    DropDownList1.SelectedValue = _c;
+                    DropDownList1.SelectedValue = Request.QueryString["Currentpage"];
                 }
             }
         }
@@ -103,8 +99,7 @@ namespace EvreTix.WebSite.User
                 strWhere = strWhere + " and PayTime<='" + Convert.ToDateTime(endDate.Text) + "'";
             }
 
-            System.Data.DataTable dt = new DataTable();
-            dt = bll.SelectOrder(strWhere);
+            System.Data.DataTable dt = bll.SelectOrder(strWhere);
             if (dt != null)
             {
                 Bind(dt);
@@ -131,9 +126,8 @@ namespace EvreTix.WebSite.User
             }
 
             #region 分页绑定数据
-            DataTable objDT = dd; //取得你想绑定的数据源
             PagedDataSource objPage = new PagedDataSource();
-            objPage.DataSource = objDT.DefaultView;
+            objPage.DataSource = dd.DefaultView;
             objPage.AllowPaging = true; //是否允许分页
 
             #region 设置当前页的关键
@@ -145,19 +139,17 @@ namespace EvreTix.WebSite.User
 
             gvCard.DataSource = objPage;
             gvCard.DataBind();
-            Allnum.Text = objDT.DefaultView.Count.ToString();
+            Allnum.Text = dd.DefaultView.Count.ToString();
             #endregion
 
             int Total = objPage.PageCount; //得到总页数
-            int CurrentPage = objPage.CurrentPageIndex;
 
             #region 各链接按钮的可用情况
-            int t = cur - 1;
-            int m = cur + 1;
-            int h = Total;
+            int prev = cur - 1;
+            int next = cur + 1;
             if (Total <= cur)
             {
-                m = Total;
+                next = Total;
                 Downpage.Enabled = false;
             }
             else
@@ -165,9 +157,9 @@ namespace EvreTix.WebSite.User
                 Downpage.Enabled = true;
             }
 
-            if (t <= 0)
+            if (prev <= 0)
             {
-                t = 0;
+                prev = 0;
                 
                 Nextpage.Enabled = false;
             }
@@ -177,9 +169,9 @@ namespace EvreTix.WebSite.User
             }
             #endregion
             Toppage.Text = "<a href=?Currentpage=0>首页</a>";
-            Nextpage.Text = "<a href=?Currentpage=" + t + ">上一页</a>";
-            Downpage.Text = "<a href=?Currentpage=" + m + ">下一页</a>";
-            Endpage.Text = "<a href=?Currentpage=" + h + ">尾页</a>";
+            Nextpage.Text = "<a href=?Currentpage=" + prev + ">上一页</a>";
+            Downpage.Text = "<a href=?Currentpage=" + next + ">下一页</a>";
+            Endpage.Text = "<a href=?Currentpage=" + Total + ">尾页</a>";
             Nowpage.Text = cur.ToString();
             PageSize.Text = Total.ToString();
             pagess.Text = objPage.PageSize.ToString();

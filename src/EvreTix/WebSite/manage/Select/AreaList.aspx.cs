@@ -26,8 +26,7 @@ public partial class manage_Select_AreaList : System.Web.UI.Page
        {
 
            GMID = mu.UserID;
-           DataTable dd = new DataTable();
-           dd = b_Game_Area.searchAreaByUser(GMID, gID);
+           DataTable dd = b_Game_Area.searchAreaByUser(GMID, gID);
            if (dd != null && dd.Rows.Count > 0)
            {
                Bind(dd);
@@ -35,8 +34,7 @@ public partial class manage_Select_AreaList : System.Web.UI.Page
            gameName = b_Game.getGameNameBygID(gID);
            if (Request.QueryString["Currentpage"] != null)
            {
-               string Currentpage = Request.QueryString["Currentpage"];
-               DropDownList1.SelectedValue = Currentpage;
+               DropDownList1.SelectedValue = Request.QueryString["Currentpage"];
            }
 
        }
@@ -57,35 +55,32 @@ public partial class manage_Select_AreaList : System.Web.UI.Page
         {
             CurrentPage = 1;
         }
-        DataTable a = dd;
 
         PagedDataSource pds = new PagedDataSource();
-        pds.DataSource = a.DefaultView;
+        pds.DataSource = dd.DefaultView;
         pds.AllowPaging = true;
         pds.PageSize = 20;  //20条记录根据情况设置（每页显示的记录条数）    
         pds.CurrentPageIndex = CurrentPage - 1;   //CurrentPage为当前页数，因为CurrentPageIndex指当前索引值可见索引值是当前页数减1.所以pds.CurrentPageIndex=CurPageIndex-1。 
 
         gvCard.DataSource = pds;
         gvCard.DataBind();
-        Allnum.Text = a.DefaultView.Count.ToString();//总记录数
+        Allnum.Text = dd.DefaultView.Count.ToString();//总记录数
         int PageCount = pds.PageCount;
-        int CurrentPageIndex = pds.CurrentPageIndex;
-        int DownPage = CurrentPage - 1;
-        int UpPage = CurrentPage + 1;
-        int EndPage = PageCount;//尾页
+        int PrevPage = CurrentPage - 1;
+        int NextPage = CurrentPage + 1;
 
         if (PageCount <= CurrentPage)
         {
-            UpPage = PageCount;
+            NextPage = PageCount;
             Downpage.Enabled = false;
         }
         else
         {
             Downpage.Enabled = true;
         }
-        if (DownPage <= 0)
+        if (PrevPage <= 0)
         {
-            DownPage = 0;
+            PrevPage = 0;
             Nextpage.Enabled = false;
         }
         else
@@ -94,9 +89,9 @@ public partial class manage_Select_AreaList : System.Web.UI.Page
         }
 
         Toppage.Text = "<a href=?Currentpage=1&gID=" + gID + ">" + "首页" + "</a>";
-        Nextpage.Text = "<a href=?Currentpage=" + DownPage.ToString() + "&gID=" + gID + ">" + "上一页" + "</a>";
-        Downpage.Text = "<a href=?Currentpage=" + UpPage.ToString() + "&gID=" + gID + ">" + "下一页" + "</a>";
-        Endpage.Text = "<a href=?Currentpage=" + EndPage.ToString() + "&gID=" + gID + ">" + "尾页" + "</a>";
+        Nextpage.Text = "<a href=?Currentpage=" + PrevPage.ToString() + "&gID=" + gID + ">" + "上一页" + "</a>";
+        Downpage.Text = "<a href=?Currentpage=" + NextPage.ToString() + "&gID=" + gID + ">" + "下一页" + "</a>";
+        Endpage.Text = "<a href=?Currentpage=" + PageCount.ToString() + "&gID=" + gID + ">" + "尾页" + "</a>";
         Nowpage.Text = CurrentPage.ToString();
         PageSize.Text = PageCount.ToString();
         pagess.Text = pds.PageSize.ToString();
@@ -117,6 +112,6 @@ public partial class manage_Select_AreaList : System.Web.UI.Page
 
     protected void DropDownList1_SelectedIndexChanged(object sender, EventArgs e)
     {
-        Response.Redirect("AreaList.aspx?Currentpage=" + DropDownList1.SelectedValue.ToString() + "&gID=" + gID);
+        Response.Redirect("AreaList.aspx?Currentpage=" + DropDownList1.SelectedValue + "&gID=" + gID);
     }
 }
