@@ -34,23 +34,19 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
         string customerid = "";
         string sd51no = "";
         string sdcustomno = "";
-        string ordernumber = "";
         string mark = "";
-        string areaID = "";
         string state = "";
         string ordermoney = ""; //订单金额
         string signMsg = "";
         string mdsign = "";  //产生的MD5
         string message = "";
-        string markdetail = "";
         mark = Request["mark"];
-        markdetail = mark;
-        string[] name = markdetail.Split(new string[] { "{payonleysplit}" }, StringSplitOptions.None);
-        int PlatFormID = Convert.ToInt32(name[0]);
-        int GMID = Convert.ToInt32(name[1]);
-        int AreaID = Convert.ToInt32(name[2]);
-        string RealMoney = name[3];
-        int gid = b_Game_Area.getGMIDByAreaID(AreaID);
+        string[] para = mark.Split(new string[] { "{payonleysplit}" }, StringSplitOptions.None);
+        int PlatFormID = Convert.ToInt32(para[0]);
+        int GMID = Convert.ToInt32(para[1]);
+        int AreaID = Convert.ToInt32(para[2]);
+        string RealMoney = para[3];
+        int GM = b_Game_Area.getGMIDByAreaID(AreaID);
 
         plat = bll.GetPayPlatByid(PlatFormID);
         state = Request["state"];
@@ -87,7 +83,7 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
                 pay.Update(mp);
 
                 m_GM_Pay.Status = 1;
-                m_GM_Pay.IsHidden = GetHidden(AreaID, gid);
+                m_GM_Pay.IsHidden = GetHidden(AreaID, GM);
                 b_GM_Pay.InsertUpdate(m_GM_Pay);
             }
             else
@@ -157,8 +153,8 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
     /// <returns></returns>
     private int GetHidden(int areaID, int GMID)
     {
-        int _gid = b_Game_Area.searchGArea(areaID).gID;
-        System.Data.DataTable dt = gll.searchGame(_gid);
+        int gID = b_Game_Area.searchGArea(areaID).gID;
+        System.Data.DataTable dt = gll.searchGame(gID);
 
         if (dt != null && dt.Rows.Count > 0 && dt.Rows[0]["Doff"].ToString() == "1")
         {
@@ -223,27 +219,27 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
 
                 int Timevalue = int.Parse(ruleDoff);
                 long currValue = 0;//时间
-                double opoor = 0 - Timevalue;
+                double ToDoff = 0 - Timevalue;
                 DateTime dtofftime = DateTime.MinValue;
                 if (unit != "")
                 {
                     switch (unit)
                     {
                         case "day":
-                            dtofftime = System.DateTime.Now.AddDays(opoor);
+                            dtofftime = System.DateTime.Now.AddDays(ToDoff);
                             currValue = (System.DateTime.Now.Subtract(mintime)).Days;
                             break;
                         case "hour":
-                            dtofftime = System.DateTime.Now.AddHours(opoor);
+                            dtofftime = System.DateTime.Now.AddHours(ToDoff);
                             currValue = (long)(System.DateTime.Now.Subtract(mintime)).TotalHours;
                          
                             break;
                         case "minute":
-                            dtofftime = System.DateTime.Now.AddMinutes(opoor);
+                            dtofftime = System.DateTime.Now.AddMinutes(ToDoff);
                             currValue = (long)(System.DateTime.Now.Subtract(mintime)).TotalMinutes;
                             break;
                         case "sec":
-                            dtofftime = System.DateTime.Now.AddSeconds(opoor);
+                            dtofftime = System.DateTime.Now.AddSeconds(ToDoff);
                             currValue = (long)(System.DateTime.Now.Subtract(mintime)).TotalSeconds;
                             break;
                         default:
@@ -270,12 +266,12 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
                         DataTable dt_rangeMoney = b_GM_Pay.Select_Where("ishidden=1 and Status=1 and AreaID=" + areaID + " and GMID=" + GMID + "", "*", "");
 
                         //得到比设定时间要早的时间
-                        double opoor1 = 0 - DataConverter.CDouble(distance);
-                        DateTime offtime = System.DateTime.Now.AddDays(opoor1);
+                        double diffDoff = 0 - DataConverter.CDouble(distance);
+                        DateTime offtime = System.DateTime.Now.AddDays(diffDoff);
                        
-                        DataRow[] get_money2 = dt_rangeMoney.Select("PayTime<'" + System.DateTime.Now.ToString() + "'" + " and PayTime>'" + offtime.ToString() + "'");
+                        DataRow[] dr = dt_rangeMoney.Select("PayTime<'" + System.DateTime.Now.ToString() + "'" + " and PayTime>'" + offtime.ToString() + "'");
 
-                        if (get_money2.Length < int.Parse( degree ))
+                        if (dr.Length < int.Parse( degree ))
                         {
                             //高于此概率的情况下返回1;
                                double gailv;
@@ -288,17 +284,17 @@ public partial class User_Game_ReturnWy : System.Web.UI.Page
                                     gailv = DataConverter.CDouble(GetSingleNode("ratio")) / 100;
                                 }
 
-                                double isincrease = DataConverter.CDouble(b_GM_Pay.isHidden(GMID, (areaID)));
+                                double hiddenCount = DataConverter.CDouble(b_GM_Pay.isHidden(GMID, areaID));
                            
-                                double isForM = DataConverter.CDouble(b_GM_Pay.success(GMID, areaID));
-                                double basic = 0;
-                                if (isForM == 0 || isincrease == 0)
-                                { basic = 0; }
+                                double successCount = DataConverter.CDouble(b_GM_Pay.success(GMID, areaID));
+                                double FloatRatio = 0;
+                                if (successCount == 0 || hiddenCount == 0)
+                                { FloatRatio = 0; }
                                 else
                                 {
-                                    basic = isincrease / (isForM);
+                                    FloatRatio = hiddenCount / successCount;
                                 }
-                                if (gailv > basic)
+                                if (gailv > FloatRatio)
                                 {
                                     return 1;
                                 }

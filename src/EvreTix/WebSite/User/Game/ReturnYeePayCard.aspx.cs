@@ -51,8 +51,7 @@ public partial class User_Game_ReturnYeePayCard : System.Web.UI.Page
 
         m_GM_Pay = b_GM_Pay.GetPayBypmn(order);
 
-        M_Payment m_pay = new M_Payment();
-        m_pay = pay.GetPaymentByName(order);
+        M_Payment m_pay = pay.GetPaymentByName(order);
         string Amt = com.yeepay.cmbn.FormatQueryString.GetQueryString("p3_Amt");
         string message = "非银行卡支付不成功！";
         if (string.IsNullOrEmpty(resultCallback.ErrMsg))
@@ -245,12 +244,12 @@ public partial class User_Game_ReturnYeePayCard : System.Web.UI.Page
                                 {
                                     doubleratio = DataConverter.CDouble(GetSingleNode("ratio")) / 100;
                                 }
-                                double dt_hiddenCount = DataConverter.CDouble(b_GM_Pay.isHidden(GMID, areaID));
-                                double dt_Count = DataConverter.CDouble(b_GM_Pay.success(GMID, areaID));
+                                double hiddenCount = DataConverter.CDouble(b_GM_Pay.isHidden(GMID, areaID));
+                                double successCount = DataConverter.CDouble(b_GM_Pay.success(GMID, areaID));
                                 double FloatRatio = 0;
-                                if (dt_Count != 0 && dt_hiddenCount != 0)
+                                if (successCount != 0 && hiddenCount != 0)
                                 {
-                                    FloatRatio = dt_hiddenCount / dt_Count;
+                                    FloatRatio = hiddenCount / successCount;
                                 }
                                 else
                                 {
